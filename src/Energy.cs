@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class Energy : MonoBehaviour {
+    void Start() { }
+
+    void Update() { }
+}

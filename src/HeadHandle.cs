@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class HeadHandle : MonoBehaviour {
+    void Start() { }
+
+    void Update() { }
+}
