@@ -27,7 +27,7 @@ public class DataManager : MonoBehaviour {
         instance = this;
         DontDestroyOnLoad(instance);
 
-        ServerURL = "https://game-server.example/quiz/";
+        if (string.IsNullOrEmpty(ServerURL)) ServerURL = "https://game-server.example/quiz/";
 
         StartCoroutine(GetData("bg", false, ""));
         StartCoroutine(GetData("questions", true, ""));

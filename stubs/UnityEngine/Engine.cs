@@ -21,6 +21,8 @@ namespace UnityEngine
         /// <summary>Exceptions thrown by the scripts, as Unity would log them.</summary>
         public static readonly List<Exception> Errors = new List<Exception>();
 
+        /// <summary>For the host: every live game object, in creation order.</summary>
+        public static IReadOnlyList<GameObject> Objects => objects;
         internal static readonly List<GameObject> objects = new List<GameObject>();
         internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
         internal static readonly List<Object> pendingDestroy = new List<Object>();
@@ -176,9 +178,10 @@ namespace UnityEngine
             touching = new HashSet<(Collider2D, Collider2D)>(now);
             foreach ((Collider2D a, Collider2D b) in now)
             {
-                if (before.Contains((a, b)) || !a || !b || !a.gameObject.activeInHierarchy || !b.gameObject.activeInHierarchy) continue;
+                if (!a || !b || !a.gameObject.activeInHierarchy || !b.gameObject.activeInHierarchy) continue;
                 if (a.isTrigger || b.isTrigger)
                 {
+                    if (before.Contains((a, b))) continue;
                     Engine.SendToObject(a.gameObject, "OnTriggerEnter2D", b);
                     Engine.SendToObject(b.gameObject, "OnTriggerEnter2D", a);
                 }
