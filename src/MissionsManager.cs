@@ -77,6 +77,7 @@ public class MissionsManager : MonoBehaviour
 			// Cheating 
 			PlayerPrefs.SetInt("mission_id", 0);
 			PlayerPrefs.SetString("mission_code", digits[0]); 
+			mission_id = 0;
 		}
 
 		SetupMission();
