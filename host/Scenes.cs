@@ -78,6 +78,8 @@ public static class Scenes
         Add<Button>(game.local_ad_image.gameObject);
         game.help_mission.SetActive(false);
         Under("help_mission", "help_mission_btn");
+        Get("canvas").transform.SetParent(camera.transform);
+        Under("canvas", "question_box", "answer_1", "answer_2", "answer_3");
         Under("local_ad", "local_ad_image", "local_ad_button");
         Under("score_panel", "new_score", "score_now", "score_high", "label_score_now", "label_score_high", "btn_score_replay", "btn_score_back");
 
