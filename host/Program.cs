@@ -23,7 +23,18 @@ public static class Commands
     public static bool Run(string line)
     {
         string[] w = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
-        float Number(int i, float otherwise) => w.Length > i ? float.Parse(w[i], CultureInfo.InvariantCulture) : otherwise;
+        try { return Do(w); }
+        catch (FormatException e)
+        {
+            Engine.Print(e.Message);
+            return true;
+        }
+    }
+
+    static bool Do(string[] w)
+    {
+        float Number(int i, float otherwise) => w.Length <= i ? otherwise
+            : float.TryParse(w[i], NumberStyles.Float, CultureInfo.InvariantCulture, out float n) ? n : throw new FormatException(w[i] + " is not a number");
         switch (w.FirstOrDefault())
         {
             case null:
