@@ -88,27 +88,21 @@ public static class Scenes
         player.level = Script<LevelManager>("LevelManager", l =>
         {
             l.floor = Template("floor", null, 0);
-            GameObject platform = Template("platform", "Floor", 0, 1.2f, 0.2f);
-            platform.transform.SetParent(l.floor.transform);
-            platform.transform.localPosition = Vector3.zero;
-            Add<Animator>(platform);
-            Add<SpriteRenderer>(platform);
+            GameObject platform = Child(l.floor, "platform", "Floor", 1.2f, 0.2f);
+            platform.AddComponent<Animator>();
+            platform.AddComponent<SpriteRenderer>();
             Script<Floor>(l.floor);
             l.coin = Template("coin", null, 2);
-            Template("coin", "Coin", 2, 0.4f, 0.4f).transform.SetParent(l.coin.transform);
-            l.coin.transform.GetChild(0).localPosition = Vector3.zero;
-            Add<Animator>(l.coin.transform.GetChild(0).gameObject);
+            Child(l.coin, "coin", "Coin", 0.4f, 0.4f).AddComponent<Animator>();
             l.energy = Template("energy", "Treasure", 4, 0.5f, 0.5f);
             l.energy.AddComponent<Energy>();
             l.shield = Template("shield", "Shield", 6, 0.5f, 0.5f);
             l.live = Template("live", "Live", 8, 0.5f, 0.5f);
             l.enemy = Template("enemy", null, 10);
             l.enemy.AddComponent<Rigidbody2D>().gravityScale = 0;
-            GameObject monster = Template("enemy", "Enemy", 10, 0.6f, 0.5f);
-            monster.transform.SetParent(l.enemy.transform);
-            monster.transform.localPosition = Vector3.zero;
-            Add<Animator>(monster);
-            Add<SpriteRenderer>(monster);
+            GameObject monster = Child(l.enemy, "enemy", "Enemy", 0.6f, 0.5f);
+            monster.AddComponent<Animator>();
+            monster.AddComponent<SpriteRenderer>();
             Script<Enemy>(monster);
             l.spring = Template("spring", "Spring", 12, 0.5f, 0.3f);
             Add<Animator>(l.spring);
@@ -169,6 +163,15 @@ public static class Scenes
         go.transform.localPosition = new Vector3(-10, y);
         if (width > 0) Box(go, width, height, true);
         return go;
+    }
+
+    /// <summary>The part of a template that the player and the killer touch.</summary>
+    static GameObject Child(GameObject template, string name, string tag, float width, float height)
+    {
+        GameObject child = new GameObject(name) { tag = tag };
+        child.transform.SetParent(template.transform);
+        Box(child, width, height, true);
+        return child;
     }
 
     static Image Answer(int i, float x)
