@@ -217,7 +217,7 @@ public static class Scenes
         return script;
     }
 
-    /// <summary>Fills each empty public field of a script with an object named after the field.</summary>
+    /// <summary>Fills each empty public field of a script with an object named after the field (question_land_p is the level's to set).</summary>
     static void Wire(MonoBehaviour script)
     {
         foreach (FieldInfo f in script.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly))
