@@ -133,6 +133,15 @@ public sealed class Play : IDisposable
         return copy;
     }
 
+    /// <summary>Puts a copy of a template and the player at the same place near the land, for one frame.</summary>
+    public static GameObject Touch(GameObject template)
+    {
+        GameObject copy = Copy(template, 0, -3.5f);
+        Place(0, -3.5f);
+        Engine.Frame();
+        return copy;
+    }
+
     /// <summary>Drops the player below the camera's view.</summary>
     public static void Fall()
     {

@@ -75,18 +75,12 @@ public class PlayTests
         using Play play = new Play();
         play.ToGame();
         LevelManager level = LevelManager.instance;
-        Copy(level.coin, 0, -3.5f);
-        Place(0, -3.5f);
-        Engine.Frame();
+        Touch(level.coin);
         Assert.Equal("1", Text("txt_score"));
-        GameObject treasure = Copy(level.energy, 0, -3.5f);
-        Place(0, -3.5f);
-        Engine.Frame();
+        GameObject treasure = Touch(level.energy);
         Assert.Equal("51", Text("txt_score"));
         Assert.True(treasure == null);
-        Copy(level.live, 0, -3.5f);
-        Place(0, -3.5f);
-        Engine.Frame();
+        Touch(level.live);
         Assert.Equal("3", Text("txt_lives"));
         GameObject breakable = Floors().First(f => f.transform.parent.GetComponent<Floor>().type == "b").transform.parent.gameObject;
         Place(breakable.transform.position.x, breakable.transform.position.y + 0.45f);
@@ -122,9 +116,7 @@ public class PlayTests
     {
         using Play play = new Play();
         play.ToGame(tap: false);
-        Copy(LevelManager.instance.shield, 0, -3.5f);
-        Place(0, -3.5f);
-        Engine.Frame();
+        Touch(LevelManager.instance.shield);
         Assert.True(Player.shield.activeSelf);
         Engine.Run(0.5f);
         GameObject enemy = Copy(LevelManager.instance.enemy, 0.5f, Player.transform.position.y);
@@ -276,8 +268,7 @@ public class PlayTests
     {
         using Play play = new Play();
         play.ToGame(tap: false);
-        Copy(LevelManager.instance.energy, 0, -3.5f);
-        Place(0, -3.5f);
+        Touch(LevelManager.instance.energy);
         Engine.Run(1.2f);
         Assert.Equal(10, play.Count("[sound] coin"));
         Engine.Run(9.5f);
