@@ -181,8 +181,6 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) => this.seconds = seconds;
     }
 
-    public class AsyncOperation : YieldInstruction
-    {
-        public bool isDone => true;
-    }
+    /// <summary>Sent at once; a coroutine that yields it resumes on the next frame.</summary>
+    public class AsyncOperation : YieldInstruction { }
 }

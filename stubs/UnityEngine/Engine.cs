@@ -6,7 +6,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.ExceptionServices;
 
 namespace UnityEngine
 {
@@ -14,7 +13,7 @@ namespace UnityEngine
     {
         public const float deltaTime = 0.02f;
         public static double time { get; private set; }
-        public static int frame { get; private set; }
+        static int frame;
         public static string scene { get; private set; }
         /// <summary>Where the game's console lines go.</summary>
         public static Action<string> Print = Console.WriteLine;
@@ -162,16 +161,16 @@ namespace UnityEngine
                 body.transform.position += (Vector3)(body.velocity * dt);
             }
             List<Collider2D> colliders = live.OfType<Collider2D>().Where(c => c.enabled).ToList();
+            Rigidbody2D[] bodies = colliders.Select(c => c.attachedRigidbody).ToArray();
+            Bounds[] bounds = colliders.Select(c => c.bounds).ToArray();
             List<(Collider2D, Collider2D)> now = new List<(Collider2D, Collider2D)>();
             for (int i = 0; i < colliders.Count; i++)
             {
-                Rigidbody2D body = colliders[i].attachedRigidbody;
-                if (body == null) continue;
+                if (bodies[i] == null) continue;
                 for (int j = 0; j < colliders.Count; j++)
                 {
-                    Rigidbody2D other = colliders[j].attachedRigidbody;
-                    if (other == body || (other != null && j < i)) continue;
-                    if (Overlap(colliders[i].bounds, colliders[j].bounds)) now.Add((colliders[i], colliders[j]));
+                    if (bodies[j] == bodies[i] || (bodies[j] != null && j < i)) continue;
+                    if (Overlap(bounds[i], bounds[j])) now.Add((colliders[i], colliders[j]));
                 }
             }
             HashSet<(Collider2D, Collider2D)> before = touching;
