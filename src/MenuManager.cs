@@ -186,7 +186,8 @@ public class MenuManager : MonoBehaviour
 		// Updates PopUp
 		ClosePopUps();
         game_url = DataManager.instance.ServerURL + "store.php?system=android";
-        if (float.Parse(DataManager.instance.version) > float.Parse(Application.version))
+        System.Version server_version, app_version;
+        if (System.Version.TryParse(DataManager.instance.version, out server_version) && System.Version.TryParse(Application.version, out app_version) && server_version > app_version)
         {
             popups.SetActive(true);
             popup_update.SetActive(true);

@@ -64,6 +64,10 @@ public class MenuTests
         SceneManager.LoadScene("Menu");
         play.Do("wait 0.1", "click popup_update_btn_no");
         Assert.False(Shown("popup_update"));
+        DataManager.instance.version = "1.0.1";
+        SceneManager.LoadScene("Menu");
+        play.Do("wait 0.1");
+        Assert.True(Shown("popup_update"));
     }
 
     [Fact]
