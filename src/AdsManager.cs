@@ -28,7 +28,7 @@ public class AdsManager : MonoBehaviour
     {
         // Random.Range(0, 100) gives an int from 0 to 99, so google_ads of 30 picks the network ad
         // on 31 rolls in 100.
-        if(DataManager.instance.google_ads >= Random.Range(0, 100))
+        if(DataManager.instance.google_ads >= Random.Range(0, 100) || DataManager.instance.active_ads == null)
         {
             ad_type = "google";
             string adUnitId = "ca-app-pub-3940256099942544/4411468910";
@@ -58,15 +58,22 @@ public class AdsManager : MonoBehaviour
     {
         string UITextureUri = DataManager.instance.ServerURL + "ads/" + local_ad;
         Debug.Log(local_ad);
+        if (local_ad_sprite != null)
+        {
+            Destroy(local_ad_sprite.texture);
+            Destroy(local_ad_sprite);
+            local_ad_sprite = null;
+        }
         www = UnityWebRequestTexture.GetTexture(UITextureUri);
         yield return www.SendWebRequest();
 
-        // On a failed download no sprite is built, so local_ad_sprite keeps its previous value.
+        // On a failed download no sprite is built, so local_ad_sprite stays null and no local ad shows.
         if (string.IsNullOrEmpty(www.error))
         {
             texture = DownloadHandlerTexture.GetContent(www);
             createLocalAdTexture();
         }
+        www.Dispose();
     }
 
     public void createLocalAdTexture()
@@ -88,7 +95,7 @@ public class AdsManager : MonoBehaviour
                 interstitial.Show();
 
             }
-            else
+            else if (local_ad_sprite != null)
             {
                 ShowLocalAd();
             }
