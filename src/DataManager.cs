@@ -109,6 +109,8 @@ public class DataManager : MonoBehaviour {
                 }
             }
         }
+
+        www.Dispose();
     }
 
     IEnumerator loadCustomTexture() {
@@ -123,6 +125,8 @@ public class DataManager : MonoBehaviour {
         else {
             Debug.Log("ERROR LOADING TEXTURE");
         }
+
+        wwwTexture.Dispose();
     }
 
     public void createCustomTexture() {

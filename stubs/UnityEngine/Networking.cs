@@ -7,7 +7,7 @@ using System.Text;
 
 namespace UnityEngine.Networking
 {
-    public class UnityWebRequest
+    public class UnityWebRequest : IDisposable
     {
         static readonly HttpClient http = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
         readonly string url;
@@ -37,6 +37,9 @@ namespace UnityEngine.Networking
             }
             return new UnityWebRequestAsyncOperation();
         }
+
+        /// <summary>Releases the downloaded data; the request is not used after this.</summary>
+        public void Dispose() => downloadHandler = null;
     }
 
     public class DownloadHandler
