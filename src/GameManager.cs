@@ -91,6 +91,7 @@ public class GameManager : MonoBehaviour {
 
         if (DataManager.instance == null) {
             SceneManager.LoadScene("Loading");
+            return;
         }
 
         AudioManager.instance.PlaySound("woosh");
