@@ -291,7 +291,7 @@ public class PlayerManager : MonoBehaviour {
 		player_active = true;
 		// reset position and rotation
 		transform.position = new Vector2(0,Camera.main.transform.position.y - worldScreenHeight / 2.0f + 0.6f);
-		transform.rotation = Quaternion.Euler(0,0,-transform.rotation.z);
+		transform.rotation = Quaternion.Euler(0,0,0);
 		head.transform.GetChild(0).transform.rotation = Quaternion.Euler(0,0,0);
 
 		anim.Play("Character_Idle",-1,0);
