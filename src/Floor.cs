@@ -11,7 +11,7 @@ public class Floor : MonoBehaviour {
     float move_limit;
     float initial_y;
 
-    int last_floor_hit_id = -1;
+    static int last_floor_hit_id = -1;
 
     public Sprite floor_breakable;
     public GameObject thorn;
