@@ -5,8 +5,8 @@ public class Floor : MonoBehaviour {
     public float worldScreenWidth;
     public string type;
     int direction;
-    float right_limit;
     float left_limit;
+    float right_limit;
     float speed;
     float move_limit;
     float initial_y;
@@ -19,8 +19,8 @@ public class Floor : MonoBehaviour {
     public ParticleSystem floor_breakable_particles;
 
     void Start() {
-        right_limit = -worldScreenWidth / 2f + 1f;
-        left_limit = worldScreenWidth / 2f - 1f;
+        left_limit = -worldScreenWidth / 2f + 1f;
+        right_limit = worldScreenWidth / 2f - 1f;
         speed = Random.Range(0.02f, 0.04f);
     }
 
@@ -32,11 +32,11 @@ public class Floor : MonoBehaviour {
         initial_y = transform.position.y - 1f;
 
         if (type == "h") {
-            transform.position = new Vector2(right_limit, transform.position.y);
+            transform.position = new Vector2(left_limit, transform.position.y);
             direction = 1;
 
             if (Random.Range(-10, 10) < 0) {
-                transform.position = new Vector2(left_limit, transform.position.y);
+                transform.position = new Vector2(right_limit, transform.position.y);
                 direction = -1;
             }
         }
@@ -58,7 +58,7 @@ public class Floor : MonoBehaviour {
         if (type == "h") {
             float new_x = transform.position.x + direction * speed;
 
-            if (new_x > left_limit || new_x < right_limit) {
+            if (new_x > right_limit || new_x < left_limit) {
                 direction *= -1;
             }
 
