@@ -48,7 +48,7 @@ public class AdsManager : MonoBehaviour
             ad_type = "local";
             // Subtracting 0.1 keeps the floored index below Length: with 3 ads, 0..2.9 floors to
             // 0, 1 or 2. An empty array gives -1.
-            active_local_ad_id = Mathf.FloorToInt(Random.Range(0, (float)DataManager.instance.active_ads.Length - 0.1f));
+            active_local_ad_id = Mathf.FloorToInt(Random.Range(0, DataManager.instance.active_ads.Length - 0.1f));
             local_ad = DataManager.instance.active_ads[active_local_ad_id];
             StartCoroutine(loadLocalAd());
         }

@@ -131,13 +131,13 @@ public class AudioManager : MonoBehaviour {
     if (type == "lose" && (Random.Range(0, 100) > 0))
     {
       // Subtracting 0.1 keeps the floored index inside the array; with 4 clips it ranges 0 to 3.
-      audio_source.PlayOneShot(voices_lose[Mathf.FloorToInt(Random.Range(0, (float)voices_lose.Length - 0.1f))], 1f);
+      audio_source.PlayOneShot(voices_lose[Mathf.FloorToInt(Random.Range(0, voices_lose.Length - 0.1f))], 1f);
       PlayerManager.instance.clock_voice = PlayerManager.instance.clock;
     }
 
     if (type == "good")
     {
-      audio_source.PlayOneShot(voices_good[Mathf.FloorToInt(Random.Range(0, (float)voices_good.Length - 0.1f))], 1f);
+      audio_source.PlayOneShot(voices_good[Mathf.FloorToInt(Random.Range(0, voices_good.Length - 0.1f))], 1f);
       PlayerManager.instance.clock_voice = PlayerManager.instance.clock;
     }
 
@@ -145,7 +145,7 @@ public class AudioManager : MonoBehaviour {
     // distance_alive_start to max_y_reached.
     if (type == "progress" && (Random.Range(0, 100) > 5) && PlayerManager.instance.distance_alive > 40)
     {
-      audio_source.PlayOneShot(voices_progress[Mathf.FloorToInt(Random.Range(0, (float)voices_progress.Length - 0.1f))], 1f);
+      audio_source.PlayOneShot(voices_progress[Mathf.FloorToInt(Random.Range(0, voices_progress.Length - 0.1f))], 1f);
       PlayerManager.instance.clock_voice = PlayerManager.instance.clock;
       PlayerManager.instance.distance_alive_start = GameManager.instance.max_y_reached;
     }
@@ -155,7 +155,7 @@ public class AudioManager : MonoBehaviour {
     if (type == "mission" && (Random.Range(0, 100) > 75) && !MissionsManager.instance.mission_voice_played)
     {
       
-      audio_source.PlayOneShot(voices_missions[Mathf.FloorToInt(Random.Range(0, (float)voices_missions.Length - 0.1f))], 1f);
+      audio_source.PlayOneShot(voices_missions[Mathf.FloorToInt(Random.Range(0, voices_missions.Length - 0.1f))], 1f);
       MissionsManager.instance.mission_voice_played = true;
     }
   }
