@@ -370,13 +370,13 @@ public class LevelManager : MonoBehaviour
         }
         if (Random.Range(0, 100) > 96 && total_floors_count_id > 10)
         {
-            GameObject newCoin = Instantiate(shield, shield.transform.parent);
-            newCoin.transform.position = new Vector2(Random.Range(min_x_limit, max_x_limit), new_floor_y + 0.5f);
+            GameObject newShield = Instantiate(shield, shield.transform.parent);
+            newShield.transform.position = new Vector2(Random.Range(min_x_limit, max_x_limit), new_floor_y + 0.5f);
         }
         if (Random.Range(0.0f, 100.0f) > 90 && total_floors_count_id > 10 && GameManager.instance.lives < 3 && no_lives_yet)
         {
-			GameObject newCoin = Instantiate(live, live.transform.parent);
-			newCoin.transform.position = new Vector2(Random.Range(min_x_limit, max_x_limit), new_floor_y + 0.5f);
+			GameObject newLive = Instantiate(live, live.transform.parent);
+			newLive.transform.position = new Vector2(Random.Range(min_x_limit, max_x_limit), new_floor_y + 0.5f);
 			no_lives_yet = false;
         }
     }
