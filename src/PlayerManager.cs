@@ -139,7 +139,7 @@ public class PlayerManager : MonoBehaviour {
 			float tilt_angle = shift * 250; // calculate tilt angle
 			if(tilt_angle > tilt_angle_max){
 				tilt_angle = tilt_angle_max;
-			}else if(tilt_angle <- tilt_angle_max){
+			}else if(tilt_angle < -tilt_angle_max){
 				tilt_angle = -tilt_angle_max;
 			}
 			// rotate player head
