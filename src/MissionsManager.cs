@@ -56,7 +56,7 @@ public class MissionsManager : MonoBehaviour
 		targets_codes = new string[] {"Coins", "Monsters", "Score", "Treasure", "Distance", "Questions", "Balance", "Springs"};
 		targets_defaults = new int[] {50, 2, 0, 5, 60, 2, 3, 4};
 		targets_increase = new int[] {30, 1, 0, 2, 30, 1, 2, 3};
-		targets_reached = new int[8];
+		targets_reached = new int[mission_type_count];
 
 		missions_text = new string[] {"قم بجمع * عملة نقدية", "قم بالقضاء على * وحوش", "قم بتحقيق رصيد قياسي جديد", "قم بجمع * صندوق كنز", "قم بالصعود للأعلى مسافة * متر", "قم بالإجابة عن * سؤال بشكل صحيح", "إقفز على أحد الأسطح المتحركة أفقيا * مرات متتالية", "قم بالقفز على الزنبركات * مرات"};
 
