@@ -15,8 +15,7 @@ public class CameraManager : MonoBehaviour {
 			if(!GameManager.instance.question_active) {
 				to_new_pos = new Vector3(0, GameManager.instance.max_y_reached, transform.position.z);
 				// Each fixed step covers 60% of the remaining gap.
-				Vector3 new_pos = Vector3.Lerp(transform.position, to_new_pos, 0.6f);
-				transform.position = new_pos;
+				transform.position = Vector3.Lerp(transform.position, to_new_pos, 0.6f);
 			}
 		}
 

@@ -212,8 +212,7 @@ public class GameManager : MonoBehaviour {
         question_box.GetComponent<Animator>().Play("QuestionBox_Enter", -1, 0f);
         AudioManager.instance.PlaySound("question");
 
-        int qnum = DataManager.instance.last_question_asked;
-        question = DataManager.instance.questions[qnum];
+        question = DataManager.instance.questions[DataManager.instance.last_question_asked];
         DataManager.instance.last_question_asked += 1;
 
         if (DataManager.instance.last_question_asked >= DataManager.instance.questions.Count) {
