@@ -10,7 +10,7 @@ public static class Program
 {
     public static void Main(string[] args)
     {
-        Scenes.Register(args.Length > 0 ? args[0] : "http://127.0.0.1:5080/quiz/");
+        Scenes.Register(args.Length > 0 ? args[0] : Scenes.ServerURL);
         Engine.LoadScene("Loading");
         string line;
         while ((line = Console.ReadLine()) != null && Commands.Run(line)) { }
